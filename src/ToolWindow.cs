@@ -53,12 +53,14 @@ namespace Library
 						try
 						{
 							// The instance is made only to read its fields, so the class needs a
-							// public parameterless constructor.
+							// public parameterless constructor; it is closed once they are read.
 							object obj = Activator.CreateInstance(the_class);
 
 							String vnum = (String)vn.GetValue(obj);
 							String comm = (String)cm.GetValue(obj);
 							Packet info = (Packet)nf.GetValue(obj);
+
+							CloseWindow(obj);
 
 							final_info["VNum"] = vnum;
 							final_info["Comment"] = comm;
@@ -91,6 +93,16 @@ namespace Library
 			}
 
 			return final_info;
+		}
+
+		// Closes a window made only to read its fields, so that it does not stay among the host's
+		// windows, unless it became the host's main window, where closing it would end the host.
+		private static void CloseWindow(object a_window)
+		{
+			if (Application.Current == null || !Application.Current.CheckAccess() || Application.Current.MainWindow != a_window)
+			{
+				((Window)a_window).Close();
+			}
 		}
 
 		// ##############
