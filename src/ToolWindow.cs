@@ -53,7 +53,7 @@ namespace Library
 						try
 						{
 							// The instance is made only to read its fields, so the class needs a
-							// public parameterless constructor; it is closed once they are read.
+							// public parameterless constructor; CloseWindow then lets it go.
 							object obj = Activator.CreateInstance(the_class);
 
 							String vnum = (String)vn.GetValue(obj);
