@@ -246,7 +246,7 @@ namespace Library
 			DoAction = null;
 		}
 
-		public virtual bool? DoWindow(System.Windows.Window the_owner, ToolWindowMode the_mode, Packet data_bank, InitFile init_parent, ProxySetup proxy_setup)
+		public virtual bool? DoWindow(Window the_owner, ToolWindowMode the_mode, Packet data_bank, InitFile init_parent, ProxySetup proxy_setup)
 		{
 			// The base returns null, the same as a dialog closed with no result.
 			return null;
